@@ -27,6 +27,8 @@ var car = carObject.AddComponent<Car>();
 var calipers = carObject.AddComponent<UpdateCalipers>();
 var rigidbody = carObject.GetComponent<Rigidbody>();
 rigidbody.mass = 1200;
+// What Unity would work out from the car body's colliders.
+rigidbody.inertiaTensor = new Vector3(1800, 2000, 500);
 rigidbody.interpolation = RigidbodyInterpolation.Interpolate;
 
 string[] names = { "frontLeft", "frontRight", "rearLeft", "rearRight" };

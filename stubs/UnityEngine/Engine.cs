@@ -113,12 +113,13 @@ namespace UnityEngine
     /// <summary>
     /// Plays frames as Unity's player loop does: the fixed steps that have fallen due, each
     /// FixedUpdate then gravity and motion of every Rigidbody; then Update; then the destroys asked
-    /// for during the frame.
+    /// for during the frame. Code run between frames counts as the end of the last one.
     /// </summary>
     public static class PlayerLoop
     {
         public static void Run(int frames, float frameTime)
         {
+            Object.DestroyPending();
             for (int frame = 0; frame < frames; ++frame)
             {
                 Time.time += frameTime;
