@@ -67,17 +67,6 @@ namespace PelvaLix.Tests
             }
         }
 
-        private sealed class OtherTracer : IRayTracer
-        {
-            public JobHandle PrepareRayTrace(NativeArray<int> carUserData, NativeArray<int> carRaysStart,
-                NativeArray<int> carRaysCount, int length, int maxRays, JobHandle depends) => depends;
-
-            public RaycastResult RayTrace(Vector3 origin, Vector3 direction, float maxDistance, LayerMask layerMask) => default;
-
-            public JobHandle BatchedRayTrace(NativeArray<Vector3> origins, NativeArray<Vector3> directions,
-                NativeArray<float> maxDistances, NativeArray<RaycastResult> results, int length, LayerMask layerMask, JobHandle depends) => depends;
-        }
-
         [Fact]
         public void CallersTracerTakesEveryWheelRay()
         {
@@ -97,7 +86,7 @@ namespace PelvaLix.Tests
 
             var index = Simulator.GetOrAddRayTracer<PlaneTracer>();
             Assert.Equal(index, Simulator.GetOrAddRayTracer<PlaneTracer>());
-            Assert.NotEqual(index, Simulator.GetOrAddRayTracer<OtherTracer>());
+            Assert.NotEqual(index, Simulator.GetOrAddRayTracer<Internal.DefaultRayTracer>());
         }
     }
 }

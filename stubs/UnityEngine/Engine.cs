@@ -14,7 +14,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+        public static Vector3 gravity { get; } = new Vector3(0, -9.81f, 0);
         public static bool autoSyncTransforms { get; set; }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float fixedTime { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get; } = 0.02f;
     }
 
     public static class SystemInfo
