@@ -123,23 +123,24 @@ namespace PelvaLix
                 }
                 finally
                 {   
-                    // In play mode any scene copy is deactivated and destroyed and a new object is
-                    // made, so Awake runs through AddComponent rather than on the scene object.
+                    // In play mode a scene copy whose Awake has not run yet is set up now, keeping
+                    // its settings; its own Awake later finds it initialized. With none, a new
+                    // object is made.
                     if(Application.isPlaying)
                     {
                         if(s_instance!=null)
                         {
-                            s_instance.gameObject.SetActive(false);
-                            Destroy(s_instance.gameObject);
-                            s_instance = null;
+                            (s_instance as Singletone<T>).Awake();
                         }
-                        
-                        var inst = new GameObject(typeof(T).ToString());
-                        // The object is inactive while the component is added, so Awake and Init
-                        // run only on SetActive(true), after s_instance is assigned here.
-                        inst.SetActive(false);
-                        s_instance = inst.AddComponent<T>();
-                        inst.SetActive(true);
+                        else
+                        {
+                            var inst = new GameObject(typeof(T).ToString());
+                            // The object is inactive while the component is added, so Awake and Init
+                            // run only on SetActive(true), after s_instance is assigned here.
+                            inst.SetActive(false);
+                            s_instance = inst.AddComponent<T>();
+                            inst.SetActive(true);
+                        }
                     }
                 }
             }

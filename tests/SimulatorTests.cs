@@ -58,6 +58,20 @@ namespace PelvaLix.Tests
             Assert.NotSame(first, made);
             Assert.Equal(1, Simulator.version);
 
+            // A scene copy read, here by a car, before its own Awake keeps its settings.
+            UnityEngine.Object.Destroy(made.gameObject);
+            Run(step);
+            Simulator configured = null;
+            var registered = AddCar(beforeActivation: carObject =>
+            {
+                configured = carObject.AddComponent<Simulator>();
+                configured.maxCars = 4;
+            });
+            Run(step);
+            Assert.True(configured);
+            Assert.Same(configured, Simulator.instance);
+            Assert.Equal(0, registered.m_carListIndex);
+
             Application.Quit();
             Assert.Null(Simulator.instance);
             var car = AddCar();

@@ -211,7 +211,7 @@ namespace PelvaLix.Internal
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal void SetVectorProp(FloatProp vectorProp, Vector3 val)
+        internal void SetVectorProp(VectorProp vectorProp, Vector3 val)
         {
             int i = (int)vectorProp;
             s_vectorSetter[i](m_car.GetNative(), val);
