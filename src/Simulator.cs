@@ -382,9 +382,9 @@ namespace PelvaLix
                         if (car.IsWheelActive(j))
                         {
                             var wheelTransform = car.GetWheelTransform((WheelIndex)j);
-                            var pN = pWheelTransform[j];
+                            var wheelMatrix = pWheelTransform[j];
                             // Column 3 of the matrix holds the world position.
-                            wheelTransform.SetPositionAndRotation(pN.GetColumn(3), pN.rotation);
+                            wheelTransform.SetPositionAndRotation(wheelMatrix.GetColumn(3), wheelMatrix.rotation);
                         }
                     }
 

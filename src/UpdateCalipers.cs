@@ -66,19 +66,19 @@ namespace PelvaLix
         {
             const int wheelCount = (int)WheelIndex.Count;
             
-            Matrix4x4* pWheelTransform = stackalloc Matrix4x4[wheelCount];
+            Matrix4x4* pCaliperTransform = stackalloc Matrix4x4[wheelCount];
 
             if (m_car.GetCarActive())
             {
-                Native.CX_CarGetCaliperMatrixArray(m_car.m_carNative, pWheelTransform, wheelCount);
+                Native.CX_CarGetCaliperMatrixArray(m_car.m_carNative, pCaliperTransform, wheelCount);
 
                 for (int i = 0; i < wheelCount; ++i)
                 {
                     if (m_car.IsWheelActive(i) && m_calipers[i] != null)
                     {
-                        var pos = pWheelTransform[i];
+                        var caliperMatrix = pCaliperTransform[i];
                         // Column 3 of the matrix holds the world position.
-                        m_calipers[i].SetPositionAndRotation(pos.GetColumn(3), pos.rotation);
+                        m_calipers[i].SetPositionAndRotation(caliperMatrix.GetColumn(3), caliperMatrix.rotation);
                     }
                 }
             }

@@ -127,17 +127,17 @@ namespace PelvaLix.Internal
             if (m_interpolation == false)
                 return;
 
-            var nativeStruct = m_car.GetNative();
+            var carNative = m_car.GetNative();
             for (int i = 0, count = (int)FloatProp.Count; i < count; ++i)
             {
                 m_prevFloats[i] = m_currFloats[i];
-                m_currFloats[i] = s_floatGetter[i](nativeStruct);
+                m_currFloats[i] = s_floatGetter[i](carNative);
             }
 
             for (int i = 0, count = (int)VectorProp.Count; i < count; ++i)
             {
                 m_prevVectors[i] = m_currVectors[i];
-                m_currVectors[i] = s_vectorGetter[i](nativeStruct);
+                m_currVectors[i] = s_vectorGetter[i](carNative);
             }
 
             // On the first fetch, previous is copied from current so the first blend does not
