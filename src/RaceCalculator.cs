@@ -59,7 +59,7 @@ namespace PelvaLix
         {
             unsafe
             {
-                Internal.Native.CX_RaceCalculator_SetRoadMaterials(numVerts, (void*)NativeArrayUnsafeUtility.GetUnsafeReadOnlyPtr(mats));
+                Internal.Native.CX_RaceCalculator_SetRoadMaterials(numVerts, NativeArrayUnsafeUtility.GetUnsafeReadOnlyPtr(mats));
             }
         }
 

@@ -47,10 +47,7 @@ namespace PelvaLix.Internal
             // elements.
             for (int i = 0; i < length; ++i)
             {
-                var origin = origins[i];
-                var direction = directions[i];
-                var dist = maxDistances[i];
-                results[i] = RayTrace(origin, direction, dist, layerMask);
+                results[i] = RayTrace(origins[i], directions[i], maxDistances[i], layerMask);
             }
 
             return depends;
